@@ -1,0 +1,58 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// Runs the example host with mono as a separate process in its own temp folder, so that the
+    /// subassembly's static constructor runs afresh and finds the template beside the executable.
+    /// </summary>
+    public class ProxyTests
+    {
+        const string Proxy = "2c3d2a05024d4def979ebfeddc6dfa1c_Proxy.dll";
+
+        // The example's build output for the same configuration as this test assembly.
+        static readonly string ExampleOutput = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory,
+            "../../../../example/bin", new DirectoryInfo(AppContext.BaseDirectory).Parent!.Name, "net48"));
+
+        /// Copies the example's build output, less any proxy left there by an earlier start.
+        static string NewHostFolder()
+        {
+            string folder = Directory.CreateTempSubdirectory("subassembly").FullName;
+            foreach (string file in Directory.GetFiles(ExampleOutput))
+                if (!file.EndsWith(Proxy))
+                    File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
+            return folder;
+        }
+
+        static (int ExitCode, string Output) RunHost(string folder)
+        {
+            var start = new ProcessStartInfo("mono", Path.Combine(folder, "example.exe"))
+            {
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                WorkingDirectory = folder,
+            };
+            using Process host = Process.Start(start)!;
+            var errors = host.StandardError.ReadToEndAsync();
+            string output = host.StandardOutput.ReadToEnd();
+            host.WaitForExit();
+            return (host.ExitCode, output + errors.Result);
+        }
+
+        [Fact]
+        public void BuildsProxyAndForwardsEachCall()
+        {
+            string folder = NewHostFolder();
+
+            var (exitCode, output) = RunHost(folder);
+
+            Assert.True(exitCode == 0, output);
+            Assert.True(File.Exists(Path.Combine(folder, Proxy)));
+            foreach (string method in new[] { "GetLogicalNames", "GetInputParameters", "GetOutputParameters", "Draw" })
+                Assert.Contains(method + ": PLATAFORMA_VARIA_CATEGORIA_SOLO_2018 2c3d2a05024d4def979ebfeddc6dfa1c 13.5.131.0", output);
+        }
+    }
+}
