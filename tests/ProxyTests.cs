@@ -12,6 +12,7 @@ namespace Tests
     public class ProxyTests
     {
         const string Proxy = "2c3d2a05024d4def979ebfeddc6dfa1c_Proxy.dll";
+        const string Template = "ProxyDllTemplate.tpl";
 
         // The example's build output for the same configuration as this test assembly.
         static readonly string ExampleOutput = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory,
@@ -53,6 +54,49 @@ namespace Tests
             Assert.True(File.Exists(Path.Combine(folder, Proxy)));
             foreach (string method in new[] { "GetLogicalNames", "GetInputParameters", "GetOutputParameters", "Draw" })
                 Assert.Contains(method + ": PLATAFORMA_VARIA_CATEGORIA_SOLO_2018 2c3d2a05024d4def979ebfeddc6dfa1c 13.5.131.0", output);
+        }
+
+        [Fact]
+        public void RebuildsProxyOnlyWhenTemplateIsWrittenLater()
+        {
+            string folder = NewHostFolder();
+            string proxy = Path.Combine(folder, Proxy), template = Path.Combine(folder, Template);
+            RunHost(folder);
+            File.WriteAllText(template, File.ReadAllText(template).Replace(": %", " changed: %"));
+            var written = new DateTime(2020, 1, 1);
+            File.SetLastWriteTime(proxy, written);
+            File.SetLastWriteTime(template, written);
+
+            Assert.Contains("Draw: ", RunHost(folder).Output);
+
+            File.SetLastWriteTime(template, written.AddMinutes(1));
+            Assert.Contains("Draw changed: ", RunHost(folder).Output);
+        }
+
+        [Fact]
+        public void ProxyWithoutTemplateLoadsNoMethods()
+        {
+            string folder = NewHostFolder();
+            RunHost(folder);
+            File.Delete(Path.Combine(folder, Template));
+
+            var (exitCode, output) = RunHost(folder);
+
+            Assert.NotEqual(0, exitCode);
+            Assert.Contains("NullReferenceException", output);
+        }
+
+        [Fact]
+        public void TemplateThatDoesNotCompileFailsTypeInitialization()
+        {
+            string folder = NewHostFolder();
+            File.WriteAllText(Path.Combine(folder, Template), "not C#");
+
+            var (exitCode, output) = RunHost(folder);
+
+            Assert.NotEqual(0, exitCode);
+            Assert.Contains("TypeInitializationException", output);
+            Assert.Contains("Failed to compile assembly from source!", output);
         }
     }
 }
