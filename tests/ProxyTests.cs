@@ -9,7 +9,7 @@ namespace Tests
     /// Runs the example host with mono as a separate process in its own temp folder, so that the
     /// subassembly's static constructor runs afresh and finds the template beside the executable.
     /// </summary>
-    public class ProxyTests
+    public class ProxyTests : IDisposable
     {
         const string Proxy = "2c3d2a05024d4def979ebfeddc6dfa1c_Proxy.dll";
         const string Template = "ProxyDllTemplate.tpl";
@@ -28,7 +28,12 @@ namespace Tests
             return folder;
         }
 
-        static (int ExitCode, string Output) RunHost(string folder)
+        // xunit makes a new instance for each test, so each test runs in a folder of its own.
+        readonly string folder = NewHostFolder();
+
+        public void Dispose() => Directory.Delete(folder, true);
+
+        (int ExitCode, string Output) RunHost()
         {
             var start = new ProcessStartInfo("mono", Path.Combine(folder, "example.exe"))
             {
@@ -46,9 +51,7 @@ namespace Tests
         [Fact]
         public void BuildsProxyAndForwardsEachCall()
         {
-            string folder = NewHostFolder();
-
-            var (exitCode, output) = RunHost(folder);
+            var (exitCode, output) = RunHost();
 
             Assert.True(exitCode == 0, output);
             Assert.True(File.Exists(Path.Combine(folder, Proxy)));
@@ -59,28 +62,26 @@ namespace Tests
         [Fact]
         public void RebuildsProxyOnlyWhenTemplateIsWrittenLater()
         {
-            string folder = NewHostFolder();
             string proxy = Path.Combine(folder, Proxy), template = Path.Combine(folder, Template);
-            RunHost(folder);
+            RunHost();
             File.WriteAllText(template, File.ReadAllText(template).Replace(": %", " changed: %"));
             var written = new DateTime(2020, 1, 1);
             File.SetLastWriteTime(proxy, written);
             File.SetLastWriteTime(template, written);
 
-            Assert.Contains("Draw: ", RunHost(folder).Output);
+            Assert.Contains("Draw: ", RunHost().Output);
 
             File.SetLastWriteTime(template, written.AddMinutes(1));
-            Assert.Contains("Draw changed: ", RunHost(folder).Output);
+            Assert.Contains("Draw changed: ", RunHost().Output);
         }
 
         [Fact]
         public void ProxyWithoutTemplateLoadsNoMethods()
         {
-            string folder = NewHostFolder();
-            RunHost(folder);
+            RunHost();
             File.Delete(Path.Combine(folder, Template));
 
-            var (exitCode, output) = RunHost(folder);
+            var (exitCode, output) = RunHost();
 
             Assert.NotEqual(0, exitCode);
             Assert.Contains("NullReferenceException", output);
@@ -89,10 +90,9 @@ namespace Tests
         [Fact]
         public void TemplateThatDoesNotCompileFailsTypeInitialization()
         {
-            string folder = NewHostFolder();
             File.WriteAllText(Path.Combine(folder, Template), "not C#");
 
-            var (exitCode, output) = RunHost(folder);
+            var (exitCode, output) = RunHost();
 
             Assert.NotEqual(0, exitCode);
             Assert.Contains("TypeInitializationException", output);
