@@ -87,10 +87,10 @@ namespace Subassembly
             try
             {
                 // Dynamically Load the appropriate dll assembly
-                Assembly ctorFile = Assembly.LoadFrom(dllFile);
+                Assembly proxyAssembly = Assembly.LoadFrom(dllFile);
 
                 // Dynamically Load the Subassembly Proxy Class
-                Type classType = ctorFile.GetType("Autodesk.SubassemblyComposer.CivilRuntime.PLATAFORMA_VARIA_CATEGORIA_SOLO_2018", true);
+                Type classType = proxyAssembly.GetType("Autodesk.SubassemblyComposer.CivilRuntime.PLATAFORMA_VARIA_CATEGORIA_SOLO_2018", true);
 
                 //Make proxy Methods available 
                 _DrawMethod = classType.GetMethod("Draw");
