@@ -50,10 +50,10 @@ namespace Subassembly
             else if(File.Exists(templatefile))
             {
                 DateTime proxyFileTime = File.GetLastWriteTime(proxyAssemblyDLL);
-                DateTime tempFileTime = File.GetLastWriteTime(templatefile);
+                DateTime templateFileTime = File.GetLastWriteTime(templatefile);
                 // Rebuild only when the template was written strictly later than the proxy; equal
                 // timestamps keep the existing DLL.
-                if(proxyFileTime < tempFileTime)
+                if(proxyFileTime < templateFileTime)
                     needToRecompile = true;
             }
             else
